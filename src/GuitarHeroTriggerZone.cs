@@ -67,5 +67,6 @@ public class GuitarHeroTriggerZone : MonoBehaviour
         fallingObject.isBeingDestroyed = true;
         Destroy(fallingObject.gameObject);
         fallingObject = null;
+        objectInZone = false;
     }
 }
