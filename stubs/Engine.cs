@@ -422,7 +422,7 @@ namespace UnityEngine
         }
 
         /// <summary>A message to every script on the object, by name, as Unity sends them.</summary>
-        public static void SendAll(GameObject go, string message, params object[] args)
+        internal static void SendAll(GameObject go, string message, params object[] args)
         {
             if (go.destroyed)
             {
