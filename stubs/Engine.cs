@@ -67,7 +67,6 @@ namespace UnityEngine
         internal string scene;
         public string tag = "Untagged";
         public Transform transform { get; }
-        public GameObject gameObject => this;
 
         public GameObject(string name = "GameObject")
         {
@@ -142,7 +141,6 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         public Transform parent { get; private set; }
         public Vector2 localPosition;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
         public Vector2 position
