@@ -116,15 +116,15 @@ public class GameManager : MonoBehaviour
         // only one minigame scene should be loaded at a time.
         yield return SceneManager.LoadSceneAsync(sceneName, mode);
 
-        HonkManager scene = FindObjectOfType<HonkManager>();
+        HonkManager honk = FindObjectOfType<HonkManager>();
 
-        if (scene != null)
+        if (honk != null)
         {
             PlayerOneAnim.SetBool("Honk", true);
             PlayerOneAnim.SetBool("guitarHero", false);
             PlayerTwoAnim.SetBool("Honk", true);
             PlayerTwoAnim.SetBool("guitarHero", false);
-            scene.StartGame();
+            honk.StartGame();
             yield break;
         }
         GuitarHeroManager guitarHero = FindObjectOfType<GuitarHeroManager>();
