@@ -305,7 +305,6 @@ public class GuitarHeroManager : MonoBehaviour
             MainMenuUIManager.Instance.start2.gameObject.SetActive(true);
             MainMenuUIManager.Instance.start1.transform.GetChild(0).gameObject.SetActive(false);
             MainMenuUIManager.Instance.start2.transform.GetChild(0).gameObject.SetActive(false);
-            MainMenuUIManager.Instance.start2.gameObject.SetActive(true);
             MainMenuUIManager.Instance.start1.text = "You Won!";
             MainMenuUIManager.Instance.start2.text = "You Lost!";
             StartCoroutine(UnloadCurrentSceneAsync());
