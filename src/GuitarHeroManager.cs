@@ -44,9 +44,6 @@ public class GuitarHeroManager : MonoBehaviour
     [SerializeField] private float timeBetweenSpawnsMin = 0.1f;
     [SerializeField] private float timeBetweenSpawnsMax = 0.5f;
 
-    private float spawnTimeOne;
-    private float spawnTimeTwo;
-
     /// <summary>
     /// PlayerOnePoints[h] is hidden when health drops to h, so this array needs as many entries as
     /// the starting health.
@@ -222,8 +219,7 @@ public class GuitarHeroManager : MonoBehaviour
     {
         canSpawnOne = false;
 
-        spawnTimeOne = Random.Range(timeBetweenSpawnsMin, timeBetweenSpawnsMax);
-        yield return new WaitForSeconds(spawnTimeOne);
+        yield return new WaitForSeconds(Random.Range(timeBetweenSpawnsMin, timeBetweenSpawnsMax));
 
         int rand = Random.Range(0, Player1FallingObjects.Length);
         // Spawn point and parent column share the random index, so a note always falls in the
@@ -241,8 +237,7 @@ public class GuitarHeroManager : MonoBehaviour
     {
         canSpawnTwo = false;
 
-        spawnTimeTwo = Random.Range(timeBetweenSpawnsMin, timeBetweenSpawnsMax);
-        yield return new WaitForSeconds(spawnTimeTwo);
+        yield return new WaitForSeconds(Random.Range(timeBetweenSpawnsMin, timeBetweenSpawnsMax));
 
         int rand = Random.Range(0, Player2FallingObjects.Length);
         GuitarHeroFallingObject fallingObj = Instantiate(Player2FallingObjects[rand], Player2SpawnPositions[rand]);
