@@ -227,7 +227,7 @@ public class GuitarHeroManager : MonoBehaviour
         GuitarHeroFallingObject fallingObj = Instantiate(Player1FallingObjects[rand], Player1SpawnPositions[rand]);
         // true keeps the world position taken from the spawn point while reparenting into the
         // column.
-        fallingObj.gameObject.transform.SetParent(Player1Columns[rand].transform, true);
+        fallingObj.transform.SetParent(Player1Columns[rand].transform, true);
 
         canSpawnOne = true;
 
@@ -241,7 +241,7 @@ public class GuitarHeroManager : MonoBehaviour
 
         int rand = Random.Range(0, Player2FallingObjects.Length);
         GuitarHeroFallingObject fallingObj = Instantiate(Player2FallingObjects[rand], Player2SpawnPositions[rand]);
-        fallingObj.gameObject.transform.SetParent(Player2Columns[rand].transform, true);
+        fallingObj.transform.SetParent(Player2Columns[rand].transform, true);
 
         canSpawnTwo = true;
     }
