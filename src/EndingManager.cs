@@ -5,11 +5,9 @@ public class EndingManager : MonoBehaviour
 {
     public void OnStartNewGame()
     {
-        GameObject game = GameManager.Instance.gameObject;
-
         // Immediate destruction clears the singleton through OnDestroy, so the reloaded main
         // scene's GameManager becomes the new Instance instead of destroying itself.
-        DestroyImmediate(game);
+        DestroyImmediate(GameManager.Instance.gameObject);
 
         SceneManager.LoadScene("main");
     }
