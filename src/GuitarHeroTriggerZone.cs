@@ -33,8 +33,9 @@ public class GuitarHeroTriggerZone : MonoBehaviour
     }
     private void OnTriggerExit2D(Collider2D collision)
     {
-        // Skipping a note destroyed by a hit keeps a successful press from also costing health.
-        if(fallingObject == null || fallingObject.isBeingDestroyed)
+        // Only the note the zone holds counts: one destroyed by a hit, or an older one that a newer
+        // note replaced, leaves without costing health.
+        if(fallingObject == null || fallingObject.isBeingDestroyed || collision.gameObject != fallingObject.gameObject)
         {
             return;
         }

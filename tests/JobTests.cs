@@ -107,6 +107,18 @@ public class JobTests
         Start("GuitarHero");
         GuitarHeroManager round = GuitarHeroManager.Instance;
         var zones = Get<GuitarHeroTriggerZone[]>(round, "Player1TriggerZones");
+
+        // Two notes in one zone: the older one leaving neither costs a point nor takes the newer one.
+        GuitarHeroTriggerZone zone = Get<GuitarHeroTriggerZone[]>(round, "Player2TriggerZones")[0];
+        GuitarHeroFallingObject older = UnityEngine.Object.Instantiate(Get<GuitarHeroFallingObject[]>(round, "Player2FallingObjects")[0], zone.transform);
+        Run("wait 0.0167");
+        GuitarHeroFallingObject newer = UnityEngine.Object.Instantiate(older, zone.transform);
+        Run("wait 0.0167");
+        older.transform.position = older.transform.position + Vector2.down;
+        Run("wait 0.0167");
+        Assert.Equal(3, round.player2Health);
+        Assert.True(zone.objectInZone && zone.GetInZoneFallingObject() == newer);
+
         Run("p1 West");
         Assert.Equal(2, round.player1Health);
         Assert.False(Get<Image[]>(round, "PlayerOnePoints")[2].enabled);
